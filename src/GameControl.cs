@@ -125,6 +125,7 @@ public class GameControl : MonoBehaviour
             gameLoaded = true;
             DynamicGI.UpdateEnvironment();
         }
+        if (playing && rocket != null) MoveRocketIndicator();
 
         // The mode swipe only works on the home screen. While extraLife is false, a continued run
         // is in progress.
