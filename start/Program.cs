@@ -105,25 +105,31 @@ public static class Program
         Console.WriteLine("  buttons: " + string.Join(", ", buttons.Where(b => !b.Key.StartsWith("sky") && b.Value.target.activeInHierarchy).Select(b => b.Key)));
         if (store.gameObject.activeSelf)
             Console.WriteLine("  ticked: " + string.Join(", ", Children(store.GetChild(0).GetChild(0)).Where(s => s.GetChild(1).gameObject.activeSelf).Select(s => s.name)));
+        if (GameControl.playing) PrintPlay();
+        // The last line of every screen.
         Console.WriteLine("  volume " + AudioListener.volume + "; skybox " + RenderSettings.skybox?.name);
-        if (!GameControl.playing) return;
+    }
 
+    private static void PrintPlay()
+    {
         BallBehaviour ball = GameControl.ball;
+        Transform playing = canvas.GetChild(1);
         Vector3 at = ball.transform.position;
         string effects = (ball.smoke.isPlaying ? " smoke" : "") + (ball.fire.isPlaying ? " fire" : "") +
-                         (ball.slime.isPlaying ? " slime" : "") + (ball.GetComponent<Renderer>().enabled ? "" : " hidden");
-        Console.WriteLine("  level " + GameControl.lvl + "; ball at (" + at.x.ToString("F2") + ", " + at.y.ToString("F2") + "), x " +
-                          Px(at) + " px; effects:" + (effects == "" ? " none" : effects));
+                         (ball.slime.isPlaying ? " slime" : "") + (ball.GetComponent<Renderer>().enabled ? "" : " hidden") +
+                         (playing.GetChild(3).gameObject.activeSelf ? " x2-badge" : "") + (playing.GetChild(4).gameObject.activeSelf ? " x3-badge" : "");
+        Console.WriteLine("  level " + GameControl.lvl + ", progress bar " + playing.GetChild(1).GetChild(0).GetComponent<RectTransform>().anchorMax.x.ToString("F2") +
+                          "; ball at (" + at.x.ToString("F2") + ", " + at.y.ToString("F2") + "), x " + Px(at) + " px; effects:" + (effects == "" ? " none" : effects));
         Transform platform = GameControl.platforms[GameControl.actualPlatform].transform;
         List<Transform> obstacles = Children(platform);
         Transform breakable = obstacles.Last();
         obstacles.Remove(breakable);
         Console.WriteLine("  platform " + GameControl.actualPlatform + " at y " + platform.position.y.ToString("F2") + ", x " +
                           platform.position.x.ToString("F2") + ": breakable point x " + Px(breakable.position) + " px; obstacles x " +
-                          string.Join(" ", obstacles.Select(o => Px(o.position) + (o.childCount > 0 ? "+bullet" : ""))) + " px");
+                          string.Join(" ", obstacles.Select(o => Px(o.position) + string.Concat(Enumerable.Repeat("+bullet", o.childCount)))) + " px");
         if (gameControl.transform.childCount > 0) Console.WriteLine("  shattered pieces falling");
-        Transform arrow = GameObject.Find("RocketArrow")?.transform;
-        if (arrow != null)
+        Transform arrow = playing.GetChild(5);
+        if (arrow.gameObject.activeSelf)
             Console.WriteLine("  rocket arrow at (" + (int)arrow.position.x + ", " + (int)arrow.position.y + ") px, turned " + arrow.eulerAngles.z);
     }
 
