@@ -125,9 +125,7 @@ public class JobTests
     public void LandingOnAnObstacleEndsTheRun()
     {
         using Player game = new Player();
-        game.Send("tap");
-        game.Break();
-        string over = game.Land(game.Obstacles[0]);
+        string over = game.ScoreOnceAndDie();
         Assert.Contains("screen: GameOverLayout", game.Screen);
         Assert.Contains("GameOverLayout/Score: 1", game.Screen);
         Assert.Contains("Stats/Coins: 2", game.Screen);
@@ -157,9 +155,7 @@ public class JobTests
     public void RestartGoesBackHomeForAFreshRun()
     {
         using Player game = new Player();
-        game.Send("tap");
-        game.Break();
-        game.Land(game.Obstacles[0]);
+        game.ScoreOnceAndDie();
         game.Send("restart");
         Assert.Contains("screen: HomeLayout", game.Screen);
         Assert.Contains("best: 1", game.Screen);
@@ -173,9 +169,7 @@ public class JobTests
     public void AnExtraLifeContinuesTheRunOnce()
     {
         using Player game = new Player();
-        game.Send("tap");
-        game.Break();
-        game.Land(game.Obstacles[0]);
+        game.ScoreOnceAndDie();
         game.Send("continue");
         Assert.Contains("screen: HomeLayout, PlayingLayout", game.Screen);
         Assert.DoesNotContain("best:", game.Screen);
@@ -271,9 +265,7 @@ public class JobTests
     public void LeaderboardListsTheReportedBest()
     {
         using Player game = new Player();
-        game.Send("tap");
-        game.Break();
-        game.Land(game.Obstacles[0]);
+        game.ScoreOnceAndDie();
         game.Send("restart");
         Assert.Contains("leaderboard: best score: 1", game.Send("leaderboard"));
     }
@@ -282,9 +274,7 @@ public class JobTests
     public void ProgressIsBackOnTheNextLaunch()
     {
         using Player game = new Player(save: Player.Save(lvl: 4));
-        game.Send("tap");
-        game.Break();
-        game.Land(game.Obstacles[0]);
+        game.ScoreOnceAndDie();
         game.Quit();
         using Player next = new Player(game.Folder);
         Assert.Contains("best: 4", next.Screen);

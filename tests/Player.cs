@@ -71,6 +71,14 @@ sealed class Player : IDisposable
         return Until(() => !Screen.Contains("ball at") || Screen.Contains("slime"));
     }
 
+    // Starts a run, breaks one platform and lands on an obstacle of the next.
+    public string ScoreOnceAndDie()
+    {
+        Send("tap");
+        Break();
+        return Land(Obstacles[0]);
+    }
+
     private string Until(Func<bool> landed)
     {
         for (int i = 0; i < 40 && !landed(); i++) Send("wait 0.05");
