@@ -3,6 +3,7 @@
 // read from standard input into touches and clicks, and prints what the screen shows after each.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TheNextFlow.UnityPlugins;
@@ -19,6 +20,7 @@ public static class Program
 
     public static void Main(string[] args)
     {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : ".");
         Directory.CreateDirectory(Application.persistentDataPath);
         Build();
@@ -30,32 +32,34 @@ public static class Program
             if (words.Length == 0) continue;
             Console.WriteLine("> " + line.Trim());
             if (words[0] == "quit") break;
-            if (!Run(words[0], words.Length > 1 ? float.Parse(words[1]) : 0f)) continue;
+            float value = 0f;
+            if (words.Length > 1) float.TryParse(words[1], out value);
+            Run(words[0], value);
             Print();
         }
         Engine.Quit();
     }
 
-    private static bool Run(string command, float value)
+    private static void Run(string command, float value)
     {
         switch (command)
         {
             case "swipe":
             case "drag":
-                if (command == "swipe" && !Shown("tap")) return true;
+                if (command == "swipe" && !Shown("tap")) return;
                 Input.touches = new[] { new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(value, 0f) } };
                 Engine.Frame();
                 Input.touches = new[] { new Touch { phase = TouchPhase.Ended } };
                 if (command == "swipe") buttons["tap"].click();
                 Engine.Frame();
                 Input.touches = new Touch[0];
-                return true;
+                return;
             case "wait":
                 for (int i = 0; i < Math.Round(value * 60); i++) Engine.Frame();
-                return true;
+                return;
             case "pause":
                 Engine.Broadcast("OnApplicationPause", true);
-                return true;
+                return;
             case "resume":
                 Engine.Broadcast("OnApplicationPause", false);
                 break;
@@ -67,23 +71,22 @@ public static class Program
                 if (open == null || value < 1 || value > open.Length)
                 {
                     Console.WriteLine("no such alert button");
-                    return false;
+                    return;
                 }
                 AndroidNativePopups.callbacks = null;
                 open[(int)value - 1]?.Invoke();
                 Engine.Frame();
-                return true;
+                return;
         }
         if (!buttons.ContainsKey(command))
         {
             Console.WriteLine("unknown command: commands are tap, swipe DX, drag DX, wait S, pause, resume, restart, continue, " +
                               "store, sky N, close, settings, sound, vibration, playstore, leaderboard, dialog N, quit");
-            return false;
+            return;
         }
-        if (!Shown(command)) return true;
+        if (!Shown(command)) return;
         buttons[command].click();
         Engine.Frame();
-        return true;
     }
 
     private static bool Shown(string command)
