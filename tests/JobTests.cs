@@ -73,7 +73,7 @@ public class JobTests
     }
 
     [Fact]
-    public void BreaksInARowLightSmokeThenFireAndABounceIsPutsThemOut()
+    public void BreaksInARowLightSmokeThenFireAndABouncePutsThemOut()
     {
         using Player game = new Player();
         game.Send("tap");
