@@ -101,8 +101,8 @@ public static class Program
         Console.WriteLine("screen: " + string.Join(", ", Children(canvas).Where(l => l.gameObject.activeSelf).Select(l => l.name)));
         foreach (Text text in canvas.gameObject.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy))
             Console.WriteLine("  " + text.transform.parent.name + "/" + text.name + ": " + text.text);
-        Transform panel = GameObject.Find("HomeLayout")?.transform.GetChild(1).GetChild(3);
-        if (panel != null && panel.gameObject.activeInHierarchy)
+        Transform panel = canvas.GetChild(0).GetChild(1).GetChild(3);
+        if (panel.gameObject.activeInHierarchy)
             Console.WriteLine("  settings " + (panel.GetComponent<Animator>().GetBool("Open") ? "open" : "closed") + "; " +
                               string.Join("; ", Children(panel).Select(t => t.name + " " + (t.GetComponent<Toggle>().isOn ? "on" : "off"))));
         Console.WriteLine("  buttons: " + string.Join(", ", buttons.Where(b => !b.Key.StartsWith("sky") && b.Value.target.activeInHierarchy).Select(b => b.Key)));

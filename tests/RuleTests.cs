@@ -98,14 +98,18 @@ public class RuleTests
     public void BreaksScoreByModeAndMultiplierUpToThree()
     {
         using (Player game = Playing(3))
-            Assert.Equal(new[] { 3, 6, 12, 21 }, Enumerable.Range(0, 4).Select(_ => Score(game.Break())));
+            Assert.Equal(new[] { 3, 6, 12, 21 }, Enumerable.Range(0, 4).Select(_ => ScoreAfterBreak(game)));
         using Player infinite = new Player();
         infinite.Send("swipe -100");
         infinite.Send("tap");
-        Assert.Equal(new[] { 10, 20, 40, 70 }, Enumerable.Range(0, 4).Select(_ => Score(infinite.Break())));
+        Assert.Equal(new[] { 10, 20, 40, 70 }, Enumerable.Range(0, 4).Select(_ => ScoreAfterBreak(infinite)));
     }
 
-    private static int Score(string screen) => int.Parse(Regex.Match(screen, @"Score: (\d+)").Groups[1].Value);
+    private static int ScoreAfterBreak(Player game)
+    {
+        game.Break();
+        return game.Score;
+    }
 
     [Fact]
     public void GameOverWinsTheScoreByLevelPlusTheBestStreak()
