@@ -55,7 +55,7 @@ public class BulletBehaviour : MonoBehaviour
         if (!replaced)
         {
             replaced = true;
-            Instantiate(GameControl.obstacles[1], Vector3.zero, transform.rotation, transform.parent);
+            Instantiate(GameControl.obstacles[1], transform.parent.position, transform.rotation, transform.parent);
         }
     }
 

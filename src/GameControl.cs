@@ -280,8 +280,8 @@ public class GameControl : MonoBehaviour
         foreach (GameObject bullet in bullets)
         {
             // Each bullet is replaced by a fresh instance of the prefab, which now has the new
-            // material, under the same parent. From level 60 on they are only removed.
-            if (lvl < 60) Instantiate(obstacles[1], Vector3.zero, bullet.transform.rotation, bullet.transform.parent);
+            // material, at its place under the same parent. From level 60 on they are only removed.
+            if (lvl < 60) Instantiate(obstacles[1], bullet.transform.position, bullet.transform.rotation, bullet.transform.parent);
             Destroy(bullet);
         }
         Destroy(rocket);

@@ -83,7 +83,7 @@ public class PlatformBehaviour : MonoBehaviour
         {
             Transform obstacle = transform.GetChild(i);
             if (obstacle.childCount == 0)
-                Instantiate(GameControl.obstacles[1], Vector3.zero, Quaternion.identity, obstacle);
+                Instantiate(GameControl.obstacles[1], obstacle.position, Quaternion.identity, obstacle);
         }
     }
 

@@ -129,7 +129,7 @@ public static class Program
         obstacles.Remove(breakable);
         Console.WriteLine("  platform " + GameControl.actualPlatform + " at y " + platform.position.y.ToString("F2") + ", x " +
                           platform.position.x.ToString("F2") + ": breakable point x " + Px(breakable.position) + " px; obstacles x " +
-                          string.Join(" ", obstacles.Select(o => Px(o.position) + string.Concat(Enumerable.Repeat("+bullet", o.childCount)))) + " px");
+                          string.Join(" ", obstacles.Select(o => Px(o.position) + string.Concat(Children(o).Select(b => "+bullet(" + Px(b.position) + ")")))) + " px");
         if (gameControl.transform.childCount > 0) Console.WriteLine("  shattered pieces falling");
         Transform arrow = playing.GetChild(5);
         if (arrow.gameObject.activeSelf)

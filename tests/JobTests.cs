@@ -91,13 +91,15 @@ public class JobTests
     [Fact]
     public void FifteenBreaksRaiseTheLevelAndSaveIt()
     {
-        using Player game = new Player();
+        using Player game = new Player(save: Player.Save(lvl: 35));
         game.Send("tap");
         for (int i = 0; i < 15; i++) game.Break();
-        Assert.Contains("Level/Text: 2", game.Screen);
-        Assert.Contains("NextLevel/Text: 3", game.Screen);
+        Assert.Contains("Level/Text: 36", game.Screen);
+        Assert.Contains("NextLevel/Text: 37", game.Screen);
         Assert.Contains("progress bar 0.00", game.Screen);
-        Assert.Contains("<Lvl>2</Lvl>", game.SaveFile);
+        Assert.Contains("+bullet", game.Screen);
+        Assert.True(game.BulletsAtTheirObstacles);
+        Assert.Contains("<Lvl>36</Lvl>", game.SaveFile);
     }
 
     [Fact]
@@ -106,9 +108,11 @@ public class JobTests
         using Player game = new Player(save: Player.Save(lvl: 35));
         game.Send("tap");
         Assert.Equal(3, Regex.Matches(game.Screen, @"\d\+bullet").Count);
+        Assert.True(game.BulletsAtTheirObstacles);
         game.Land(0);
         game.Send("wait 2");
-        Assert.Equal(3, Regex.Matches(game.Screen, @"\+bullet\+bullet").Count);
+        Assert.Equal(3, Regex.Matches(game.Screen, @"\)\+bullet").Count);
+        Assert.True(game.BulletsAtTheirObstacles);
     }
 
     [Fact]

@@ -53,8 +53,10 @@ sealed class Player : IDisposable
     public int BallX => Number(@"x (-?\d+) px; effects");
     public int Platform => Number(@"platform (\d)");
     public int Score => Number(@"Score: (\d+)");
-    public int[] Obstacles => Regex.Match(Screen, @"obstacles x ([^p]*) px").Groups[1].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries)
-                                   .Select(o => int.Parse(o.Split('+')[0])).ToArray();
+    private string[] ObstacleTexts => Regex.Match(Screen, @"obstacles x ([^p]*) px").Groups[1].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+    public int[] Obstacles => ObstacleTexts.Select(o => int.Parse(o.Split('+')[0])).ToArray();
+    // Whether every bullet shown stands at its obstacle's screen x.
+    public bool BulletsAtTheirObstacles => ObstacleTexts.All(o => o.Split('+').Skip(1).All(b => b == "bullet(" + o.Split('+')[0] + ")"));
 
     // Drags the ball over the current platform's breakable point and waits for it to break.
     public string Break()
