@@ -81,9 +81,9 @@ public class GameControl : MonoBehaviour
         // Scales the ball by the screen's aspect ratio relative to 9:16 (0.5625). At 1080x1920 the
         // factor is 1. At 1080x2340 it is about 0.4615 / 0.5625 ≈ 0.82, so narrower screens get a
         // smaller ball.
-        ball.transform.localScale *= ((float)Screen.width / (float)Screen.height) / 0.5625f;
+        ball.transform.localScale *= ((float)Screen.width / Screen.height) / 0.5625f;
         platforms = new PlatformBehaviour[4];
-        for (int i = 0; i < 4; i++) platforms[i] = GameObject.Find("Platforms").transform.GetChild(i).GetComponent<PlatformBehaviour>();
+        for (int i = 0; i < platforms.Length; i++) platforms[i] = GameObject.Find("Platforms").transform.GetChild(i).GetComponent<PlatformBehaviour>();
         shatteredPlatform = (GameObject)Resources.Load("Prefabs/Shattered PLatform (1)", typeof(GameObject));
         breakablePoint = (GameObject)Resources.Load("Prefabs/Breakable Point", typeof(GameObject));
         obstacles = Resources.LoadAll<GameObject>("Prefabs/Obstacles");
@@ -106,7 +106,6 @@ public class GameControl : MonoBehaviour
     {
         homeLayout.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = "best: " + highScore.ToString();
 
-        if (lvl == 0) lvl = 0;
         ChangeColor(UnityEngine.Random.Range(0, levelCombinations.Length));
         if (PlayerPrefs.GetInt("Open Times") > 2 && PlayerPrefs.GetInt("ShowRateButton") != 2)
             AndroidNativePopups.OpenAlertDialog("Do You Like The Game?", "Rate the game prove it!", "Rate", "Never", "Later",
@@ -572,7 +571,7 @@ public class GameControl : MonoBehaviour
     {
         playing = false;
         gameover = true;
-        ball.GetComponent<BallBehaviour>().GameOver();
+        ball.GameOver();
         playLayout.SetActive(false);
         Destroy(rocket);
         if (normalMode)
@@ -597,7 +596,7 @@ public class GameControl : MonoBehaviour
         coins += coinsWon;
         gameOverLayout.transform.GetChild(3).GetChild(0).GetComponent<Text>().text = coinsWon.ToString();
         // Progress toward the next level. For example, 9 of 15 hits shows "60%".
-        gameOverLayout.transform.GetChild(3).GetChild(1).GetComponent<Text>().text = ((int)((lvlProgression / 15.0f) * 100)).ToString() + "%"; ;
+        gameOverLayout.transform.GetChild(3).GetChild(1).GetComponent<Text>().text = ((int)((lvlProgression / 15.0f) * 100)).ToString() + "%";
         gameOverLayout.transform.GetChild(3).GetChild(2).GetComponent<Text>().text = streak + "x";
         if (!extraLife)
             gameOverLayout.transform.GetChild(2).gameObject.SetActive(false);
@@ -625,7 +624,7 @@ public class GameControl : MonoBehaviour
         homeLayout.SetActive(true);
         homeLayout.transform.GetChild(1).gameObject.SetActive(true);
         gameOverLayout.SetActive(false);
-        ball.GetComponent<BallBehaviour>().Restart();
+        ball.Restart();
         lvlProgression = 0;
         score = 0;
         coinsWon = 0;
@@ -644,7 +643,7 @@ public class GameControl : MonoBehaviour
         extraLife = false;
         gameover = false;
         gameOverLayout.SetActive(false);
-        ball.GetComponent<BallBehaviour>().Restart();
+        ball.Restart();
         foreach (PlatformBehaviour obj in platforms) obj.PutObstaclesAndBreakable();
         homeLayout.SetActive(true);
         homeLayout.transform.GetChild(1).gameObject.SetActive(false);
