@@ -80,9 +80,7 @@ public class BallBehaviour : MonoBehaviour
                     touchPositionX = Camera.main.WorldToScreenPoint(transform.position).x;
                     ballPositionSaved = true;
                 }
-                Touch touch;
-                touch = Input.GetTouch(0);
-                touchPositionX += touch.deltaPosition.x;
+                touchPositionX += Input.GetTouch(0).deltaPosition.x;
                 // camDist as depth keeps the screen-to-world conversion on the ball's plane.
                 float posX = Camera.main.ScreenToWorldPoint(new Vector3(touchPositionX, 0, camDist)).x;
                 transform.position = new Vector3(posX, transform.position.y, transform.position.z);

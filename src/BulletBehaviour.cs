@@ -17,7 +17,7 @@ public class BulletBehaviour : MonoBehaviour
     void Start()
     {
         animator = gameObject.GetComponent<Animator>();
-        platformNumerator = transform.GetComponentInParent<Transform>().GetComponentInParent<PlatformBehaviour>().numerator;
+        platformNumerator = transform.GetComponentInParent<PlatformBehaviour>().numerator;
         // A speed factor between 0.65 and 1.15 spreads launch times when isDiffVels is set.
         speed = GameControl.bulletSpeed;
         if (GameControl.isDiffVels) speed *= Random.Range(0.65f, 1.15f);

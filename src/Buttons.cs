@@ -7,8 +7,7 @@ public class Buttons : MonoBehaviour
     public GameObject popUpWindow;
     public void OnPLayStoreButton()
     {
-        string url = "market://details?id=com.Melnonor.destroyit";
-        Application.OpenURL(url);
+        Application.OpenURL("market://details?id=com.Melnonor.destroyit");
     }
 
     public void OnStoreButton()
