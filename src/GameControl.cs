@@ -244,36 +244,36 @@ public class GameControl : MonoBehaviour
         // value stays in range. Later calls pass 0 and just use the index advanced below.
         actualColorCombination += startColor;
         //Get materials
-        Material bMaterial = materials[levelCombinations[actualColorCombination].color1];
-        Material aMaterial = materials[levelCombinations[actualColorCombination].color2];
+        Material primaryMaterial = materials[levelCombinations[actualColorCombination].color1];
+        Material secondaryMaterial = materials[levelCombinations[actualColorCombination].color2];
 
         //Change color UI
-        Color32 bColor = colors[levelCombinations[actualColorCombination].color1];
-        Color32 aColor = colors[levelCombinations[actualColorCombination].color2];
+        Color32 primaryColor = colors[levelCombinations[actualColorCombination].color1];
+        Color32 secondaryColor = colors[levelCombinations[actualColorCombination].color2];
 
         //Change color ball and border
-        ball.GetComponent<Renderer>().material = bMaterial;
-        ball.trail.material = bMaterial;
-        ball.slime.GetComponent<Renderer>().material = bMaterial;
+        ball.GetComponent<Renderer>().material = primaryMaterial;
+        ball.trail.material = primaryMaterial;
+        ball.slime.GetComponent<Renderer>().material = primaryMaterial;
 
         //Change color UI
-        playLayout.transform.GetChild(1).GetChild(0).GetComponent<Image>().color = aColor;
-        playLayout.transform.GetChild(1).GetChild(1).GetChild(1).GetComponent<RawImage>().color = aColor;
-        playLayout.transform.GetChild(1).GetChild(2).GetChild(1).GetComponent<RawImage>().color = aColor;
-        homeLayout.transform.GetChild(1).GetChild(0).GetComponent<Text>().color = aColor;
-        playLayout.GetComponentInChildren<Text>().color = aColor;
-        playLayout.transform.GetChild(5).GetComponent<Image>().color = aColor;
-        playLayout.transform.GetChild(3).GetComponent<Image>().color = aColor;
-        playLayout.transform.GetChild(3).GetChild(0).GetComponent<Image>().color = bColor;
-        playLayout.transform.GetChild(4).GetComponent<Image>().color = aColor;
-        playLayout.transform.GetChild(4).GetChild(0).GetComponent<Image>().color = bColor;
+        playLayout.transform.GetChild(1).GetChild(0).GetComponent<Image>().color = secondaryColor;
+        playLayout.transform.GetChild(1).GetChild(1).GetChild(1).GetComponent<RawImage>().color = secondaryColor;
+        playLayout.transform.GetChild(1).GetChild(2).GetChild(1).GetComponent<RawImage>().color = secondaryColor;
+        homeLayout.transform.GetChild(1).GetChild(0).GetComponent<Text>().color = secondaryColor;
+        playLayout.GetComponentInChildren<Text>().color = secondaryColor;
+        playLayout.transform.GetChild(5).GetComponent<Image>().color = secondaryColor;
+        playLayout.transform.GetChild(3).GetComponent<Image>().color = secondaryColor;
+        playLayout.transform.GetChild(3).GetChild(0).GetComponent<Image>().color = primaryColor;
+        playLayout.transform.GetChild(4).GetComponent<Image>().color = secondaryColor;
+        playLayout.transform.GetChild(4).GetChild(0).GetComponent<Image>().color = primaryColor;
 
         // The last loaded obstacle is skipped here. obstacles[2] is recoloured through its
         // children below.
         for (int i = 0; i < obstacles.Length - 1; i++)
-            obstacles[i].GetComponent<Renderer>().material = aMaterial;
-        obstacles[2].transform.GetChild(1).GetComponent<Renderer>().material = aMaterial;
-        obstacles[2].transform.GetChild(0).GetComponent<Renderer>().material = bMaterial;
+            obstacles[i].GetComponent<Renderer>().material = secondaryMaterial;
+        obstacles[2].transform.GetChild(1).GetComponent<Renderer>().material = secondaryMaterial;
+        obstacles[2].transform.GetChild(0).GetComponent<Renderer>().material = primaryMaterial;
 
         GameObject[] bullets = GameObject.FindGameObjectsWithTag("Bullet");
         foreach (GameObject bullet in bullets)
@@ -286,16 +286,16 @@ public class GameControl : MonoBehaviour
         Destroy(rocket);
         foreach (PlatformBehaviour platform in platforms)
         {
-            platform.GetComponent<Renderer>().material = bMaterial;
+            platform.GetComponent<Renderer>().material = primaryMaterial;
             // The last child of each platform keeps its material.
             for (int i = 0; i < platform.transform.childCount - 1; i++)
-                platform.transform.GetChild(i).GetComponent<Renderer>().material = aMaterial;
+                platform.transform.GetChild(i).GetComponent<Renderer>().material = secondaryMaterial;
         }
         Renderer[] renderers = shatteredPlatform.GetComponentsInChildren<Renderer>();
 
-        foreach (Renderer rend in renderers) rend.material = bMaterial;
-        playLayout.transform.GetChild(1).GetChild(1).GetComponent<RawImage>().color = bColor;
-        playLayout.transform.GetChild(1).GetChild(2).GetComponent<RawImage>().color = bColor;
+        foreach (Renderer rend in renderers) rend.material = primaryMaterial;
+        playLayout.transform.GetChild(1).GetChild(1).GetComponent<RawImage>().color = primaryColor;
+        playLayout.transform.GetChild(1).GetChild(2).GetComponent<RawImage>().color = primaryColor;
         // Advances to the next combination for the next call, wrapping after the last one.
         actualColorCombination++;
         if (actualColorCombination > levelCombinations.Length - 1)
